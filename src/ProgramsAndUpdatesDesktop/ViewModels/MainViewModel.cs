@@ -15,6 +15,8 @@ using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
 using Application = ProgramsAndUpdatesDesktop.Models.Application;
@@ -197,7 +199,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
         /// can see the latest snapshot, a new snapshot is saved only when something changed (or
         /// none exists), and the list is refilled so that new snapshot shows up.
         /// </summary>
-        protected override void OnInitialize()
+        protected override Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             jsonDbFile = new JsonDbFile
             {
@@ -213,6 +215,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
                 _jsonDbFileDS.SerializeJsonDbFile(jsonDbFile);
             }
             FillJsonDbFilesList();
+            return Task.CompletedTask;
         }
         private void FillJsonDbFilesList()
         {
@@ -329,7 +332,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
         public void CompareAction()
         {
             dynamic expando = new ExpandoObject();
-            expando.WindowsStyle = WindowStyle.SingleBorderWindow;
+            expando.WindowStyle = WindowStyle.SingleBorderWindow;
             // When only the hidden-components filter is active, the comparison window falls back
             // to showing applications.
             if (ApplicationFilter == false && WindowsUpdateFilter == false)
@@ -405,8 +408,8 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             // These keys are passed as settings for the window that the window manager creates.
             dynamic expando = new ExpandoObject();
             expando.ResizeMode = ResizeMode.NoResize;
-            expando.WindowsStyle = WindowStyle.SingleBorderWindow;
-            expando.WindowsStartupLocation = WindowStartupLocation.CenterScreen;
+            expando.WindowStyle = WindowStyle.SingleBorderWindow;
+            expando.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             _windowManager.ShowDialog(new AboutViewModel(_windowManager), null, expando);
         }
         /// <summary>

@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace ProgramsAndUpdatesDesktop.ViewModels
 {
@@ -159,11 +161,12 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             DisplayName = "Compare";
         }
 
-        protected override void OnInitialize()
+        protected override Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             // The programs grid is visible from the start, but ApplicationFilter stays false until
             // FilterAction sets it.
             ApplicationVisibility = true;
+            return Task.CompletedTask;
         }
 
         #region Methodes
@@ -213,7 +216,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             // throws a FormatException for any name that does not match this pattern exactly.
             DateTime timeA = DateTime.ParseExact(JsonDbFiles_A_SelectedItem.Item.Replace(".json", "").Replace($"{Environment.MachineName}-", ""), "yyyy.MM.dd-HHmm", CultureInfo.InvariantCulture);
             // GetFiles returns full paths, so the bare file name is taken from each path below.
-            string[] historyFiles = Directory.GetFiles($@"{historyFolderPath}\", "*.json");
+            string[] historyFiles = Directory.GetFiles(historyFolderPath, "*.json");
 
             foreach (string file in historyFiles)
             {

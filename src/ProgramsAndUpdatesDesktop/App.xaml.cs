@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace ProgramsAndUpdatesDesktop
+{
+    /// <summary>
+    /// The AppBootstrapper in the resources starts the program.
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ProgramsAndUpdatesDesktop.Interfaces
+{
+    /// <summary>
+    /// The root view model that the bootstrapper shows at startup.
+    /// </summary>
+    public interface IShell
+    {
+    }
+}
