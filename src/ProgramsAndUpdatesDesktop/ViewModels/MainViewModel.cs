@@ -430,7 +430,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             // The current system state is compared against the last entry of JsonDbFilesOC, so the
             // result depends on the order GetJsonDbFiles returns.
             JsonDbFile jsonDbFileTMP = _jsonDbFileDS.DeserializeJsonDbFile(JsonDbFilesOC.LastOrDefault().Item.ToString());
-            _compareApplicationHistory.InitialSelection(jsonDbFile.Application, jsonDbFileTMP.Application);
+            _compareApplicationHistory.InitialSelection(jsonDbFileTMP.Application, jsonDbFile.Application);
             foreach (var application in _compareApplicationHistory.Installed_Updated())
             {
                 applications.Add(application);
@@ -439,11 +439,11 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             {
                 applications.Add(application);
             }
-            foreach (var windowsUpdate in _compareWindowsUpdateHistory.Installed(jsonDbFile.WindowsUpdate, jsonDbFileTMP.WindowsUpdate))
+            foreach (var windowsUpdate in _compareWindowsUpdateHistory.Installed(jsonDbFileTMP.WindowsUpdate, jsonDbFile.WindowsUpdate))
             {
                 windowsUpdates.Add(windowsUpdate);
             }
-            foreach (var windowsUpdate in _compareWindowsUpdateHistory.Removed(jsonDbFile.WindowsUpdate, jsonDbFileTMP.WindowsUpdate))
+            foreach (var windowsUpdate in _compareWindowsUpdateHistory.Removed(jsonDbFileTMP.WindowsUpdate, jsonDbFile.WindowsUpdate))
             {
                 windowsUpdates.Add(windowsUpdate);
             }
