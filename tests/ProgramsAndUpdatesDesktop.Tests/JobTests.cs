@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using System.Xml.Serialization;
 using Caliburn.Micro;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -175,6 +176,25 @@ namespace ProgramsAndUpdatesDesktop.Tests
 
             Assert.Equal(new[] { kept }, history.Select(f => f.Item));
             Assert.Equal(new[] { kept }, jsonDbFileDS.GetJsonDbFiles().Select(f => f.Item));
+        }
+
+        [Fact]
+        public void SaveAsXmlWritesTheShownPrograms()
+        {
+            var main = new MainViewModel(new WindowManager(), jsonDbFileDS, new CompareApplicationHistory(), new CompareWindowsUpdateHistory(),
+                new DeleteHistoryViewModel(jsonDbFileDS), new SoftwareComparationViewModel(new CompareApplicationHistory(), new CompareWindowsUpdateHistory(), jsonDbFileDS));
+            main.ApplicationFilter = true;
+            main.ApplicationOC.Add(new Application { Name = "Editor", Version = "2.0", Manufacturer = "Test Maker", InstallDate = "20260101" });
+            main.ApplicationOC.Add(new Application { Name = "Runtime", Version = "", Manufacturer = "", InstallDate = "", SystemComponent = ApplicationSystemComponent.System });
+            string fileName = Path.Combine(historyFolder, "programs.xml");
+
+            main.SaveAsXmlFile(fileName);
+
+            using (var reader = File.OpenRead(fileName))
+            {
+                var saved = (List<Application>)new XmlSerializer(typeof(List<Application>)).Deserialize(reader);
+                Assert.Equal(JsonConvert.SerializeObject(main.ApplicationOC), JsonConvert.SerializeObject(saved));
+            }
         }
     }
 }

@@ -19,6 +19,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
+using System.Xml.Serialization;
 using Application = ProgramsAndUpdatesDesktop.Models.Application;
 
 namespace ProgramsAndUpdatesDesktop.ViewModels
@@ -274,8 +275,22 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
                 windowsUpdateOC_CollectionView.Filter = WindowsUpdateOCCollectionViewFilter;
             }
         }
-        public void SaveAsXmlFile()
+        /// <summary>
+        /// Writes the rows the CSV branch of SaveAsAction would write, as XML.
+        /// </summary>
+        public void SaveAsXmlFile(string fileName)
         {
+            using (StreamWriter writer = new StreamWriter(fileName))
+            {
+                if (ApplicationFilter || ApplicationHiddenFilter)
+                {
+                    new XmlSerializer(typeof(ObservableCollection<Application>)).Serialize(writer, ApplicationOC);
+                }
+                if (WindowsUpdateFilter)
+                {
+                    new XmlSerializer(typeof(ObservableCollection<WindowsUpdate>)).Serialize(writer, WindowsUpdateOC);
+                }
+            }
         }
         /// <summary>
         /// Save as action
@@ -288,8 +303,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             saveFileDialog.ShowDialog();
             if (saveFileDialog.FileName != "")
             {
-                // FilterIndex is 1-based, so 1 is the first filter entry, CSV. Other entries
-                // produce no output here.
+                // FilterIndex is 1-based, so 1 is the first filter entry, CSV, and 2 is XML.
                 var v = saveFileDialog.FilterIndex;
                 if (v == 1)
                 {
@@ -321,6 +335,10 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
                         }
                     }
                     File.AppendAllText(saveFileDialog.FileName, sb.ToString());
+                }
+                else if (v == 2)
+                {
+                    SaveAsXmlFile(saveFileDialog.FileName);
                 }
             }
         }
