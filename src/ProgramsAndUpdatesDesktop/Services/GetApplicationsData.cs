@@ -33,13 +33,14 @@ namespace ProgramsAndUpdatesDesktop.Services
                     {
                         // Only entries with a DisplayName are programs; a missing value is "", since
                         // the comparison and the search call string methods on every field.
-                        if (subKey?.GetValue("DisplayName") == null)
+                        object displayName = subKey?.GetValue("DisplayName");
+                        if (displayName == null)
                         {
                             continue;
                         }
                         yield return new Application
                         {
-                            Name = subKey.GetValue("DisplayName").ToString(),
+                            Name = displayName.ToString(),
                             Version = subKey.GetValue("DisplayVersion", "").ToString(),
                             Manufacturer = subKey.GetValue("Publisher", "").ToString(),
                             InstallDate = subKey.GetValue("InstallDate", "").ToString(),

@@ -19,10 +19,11 @@ namespace ProgramsAndUpdatesDesktop.Services
             IUpdateHistoryEntryCollection history = updateSearcher.QueryHistory(0, updateSearcher.GetTotalHistoryCount());
             for (int i = 0; i < history.Count; i++)
             {
+                IUpdateHistoryEntry entry = history[i];
                 yield return new WindowsUpdate
                 {
-                    Name = history[i].Title,
-                    InstallDate = history[i].Date.ToString()
+                    Name = entry.Title,
+                    InstallDate = entry.Date.ToString()
                 };
             }
         }
