@@ -161,6 +161,11 @@ namespace ProgramsAndUpdatesDesktop.Tests
             compare.FilterAction("windowsupdates");
             Assert.Equal((false, true), (compare.ApplicationVisibility, compare.WindowsUpdateVisibility));
             Assert.Equal(new[] { "KB3 Installed", "KB2 Removed" }, compare.WindowsUpdateCompareOC.Select(c => $"{c.Name} {c.AppEvent}"));
+
+            // Deleting snapshot A empties A's selection, and B's list with it.
+            compare.JsonDbFiles_A_SelectedItem = null;
+            compare.JsonDbFiles_A_ComBoxSelectionChangedAction();
+            Assert.Empty(compare.JsonDbFilesOC_B);
         }
 
         [Fact]
@@ -176,6 +181,10 @@ namespace ProgramsAndUpdatesDesktop.Tests
 
             Assert.Equal(new[] { kept }, history.Select(f => f.Item));
             Assert.Equal(new[] { kept }, jsonDbFileDS.GetJsonDbFiles().Select(f => f.Item));
+
+            // Deleting the snapshot selected in the main list empties its selection, and the list calls its action.
+            var main = new MainViewModel(new WindowManager(), jsonDbFileDS, new CompareApplicationHistory(), new CompareWindowsUpdateHistory(), deleteHistory, null);
+            main.HistoryListBoxSelectionChangedAction();
         }
 
         [Fact]

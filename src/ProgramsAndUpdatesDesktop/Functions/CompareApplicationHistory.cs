@@ -21,9 +21,9 @@ namespace ProgramsAndUpdatesDesktop.Functions
         private string regexPattern = ConfigurationManager.AppSettings["NameRegex"];
         /// <summary>
         /// Fallback that pulls a dotted numeric run out of a version string, e.g. "1.2.3 beta"
-        /// gives "1.2.3".
+        /// gives "1.2.3"; it takes at most four numbers, as Version does, so "1.2.3.4.5" gives "1.2.3.4".
         /// </summary>
-        private Regex versionRegex = new Regex(@"(\d+\.)+(\d+)");
+        private Regex versionRegex = new Regex(@"(\d+\.){1,3}(\d+)");
 
         private List<ApplicationCompare> removedApplicationCompareList = new List<ApplicationCompare>();
         private List<ApplicationCompare> installedApplicationCompareList = new List<ApplicationCompare>();
@@ -100,9 +100,10 @@ namespace ProgramsAndUpdatesDesktop.Functions
                 }
                 else if (!installedApp.Version.Contains("."))
                 {
-                    // Version needs at least two parts, so "5" becomes "5.0".
-                    var a = installedApp.Version.TrimEnd(); a += ".0";
-                    installedAppVersion = new Version(a);
+                    // Version needs at least two parts, so "5" becomes "5.0". Only the first number is
+                    // taken, so "2019 Edition" gives "2019.0"; with no number it compares as 0.0.0.
+                    var a = Regex.Match(installedApp.Version, @"\d+").Value; a += ".0";
+                    if (!Version.TryParse(a, out installedAppVersion)) installedAppVersion = new Version("0.0.0");
                 }
                 else
                 {
@@ -113,7 +114,7 @@ namespace ProgramsAndUpdatesDesktop.Functions
                     catch (Exception)
                     {
                         // If the full string does not parse, only its numeric run is tried; if
-                        // that fails too the whole enumeration throws.
+                        // that fails too it compares as 0.0.0, like an empty version.
                         Match m = versionRegex.Match(installedApp.Version);
                         try
                         {
@@ -121,7 +122,7 @@ namespace ProgramsAndUpdatesDesktop.Functions
                         }
                         catch (Exception)
                         {
-                            throw new Exception();
+                            installedAppVersion = new Version("0.0.0");
                         }
                     }
                 }
@@ -136,8 +137,8 @@ namespace ProgramsAndUpdatesDesktop.Functions
                     }
                     else if (!removedApp.Version.Contains("."))
                     {
-                        var a = removedApp.Version.TrimEnd(); a += ".0";
-                        removedAppVersion = new Version(a);
+                        var a = Regex.Match(removedApp.Version, @"\d+").Value; a += ".0";
+                        if (!Version.TryParse(a, out removedAppVersion)) removedAppVersion = new Version("0.0.0");
                     }
                     else
                     {
@@ -154,7 +155,7 @@ namespace ProgramsAndUpdatesDesktop.Functions
                             }
                             catch (Exception)
                             {
-                                throw new Exception();
+                                removedAppVersion = new Version("0.0.0");
                             }
                         }
                     }
@@ -200,8 +201,8 @@ namespace ProgramsAndUpdatesDesktop.Functions
                 }
                 else if (!removedApp.Version.Contains("."))
                 {
-                    var a = removedApp.Version.TrimEnd(); a += ".0";
-                    removedAppVersion = new Version(a);
+                    var a = Regex.Match(removedApp.Version, @"\d+").Value; a += ".0";
+                    if (!Version.TryParse(a, out removedAppVersion)) removedAppVersion = new Version("0.0.0");
                 }
                 else
                 {
@@ -218,7 +219,7 @@ namespace ProgramsAndUpdatesDesktop.Functions
                         }
                         catch (Exception)
                         {
-                            throw new Exception();
+                            removedAppVersion = new Version("0.0.0");
                         }
                     }
                 }
@@ -232,8 +233,8 @@ namespace ProgramsAndUpdatesDesktop.Functions
                     }
                     else if (!installedApp.Version.Contains("."))
                     {
-                        var a = installedApp.Version.TrimEnd(); a += ".0";
-                        installedAppVersion = new Version(a);
+                        var a = Regex.Match(installedApp.Version, @"\d+").Value; a += ".0";
+                        if (!Version.TryParse(a, out installedAppVersion)) installedAppVersion = new Version("0.0.0");
                     }
                     else
                     {
@@ -250,7 +251,7 @@ namespace ProgramsAndUpdatesDesktop.Functions
                             }
                             catch (Exception)
                             {
-                                throw new Exception();
+                                installedAppVersion = new Version("0.0.0");
                             }
                         }
                     }

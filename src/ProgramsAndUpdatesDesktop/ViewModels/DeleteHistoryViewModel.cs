@@ -50,8 +50,8 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
 			}
 			set
 			{
-				// Only counts the ticked items; the assigned value is not stored, so the getter
-				// keeps returning its previous field.
+				// Counts the ticked items and stores the assigned value for the getter.
+				deleteHistorySelectedItems = value;
 				var test = DeleteHistoryListBox.Where(s => s.IsSelected).Count();
 				NotifyOfPropertyChange((() => DeleteHistorySelectedItems));
 			}

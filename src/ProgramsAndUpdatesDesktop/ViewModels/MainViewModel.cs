@@ -334,7 +334,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
                             sb.AppendLine(ss);
                         }
                     }
-                    File.AppendAllText(saveFileDialog.FileName, sb.ToString());
+                    File.WriteAllText(saveFileDialog.FileName, sb.ToString());
                 }
                 else if (v == 2)
                 {
@@ -373,7 +373,12 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
         public void HistoryListBoxSelectionChangedAction()
         {
             // Selecting a snapshot replaces the displayed data but keeps the current filter
-            // choice. The selected item must be non-null for Item to be read.
+            // choice. With no selection, e.g. after the selected snapshot was deleted, the shown
+            // data stays.
+            if (HistoryListBoxSelectedItem == null)
+            {
+                return;
+            }
             jsonDbFile = null;
             jsonDbFile = _jsonDbFileDS.DeserializeJsonDbFile(HistoryListBoxSelectedItem.Item);
             ApplyFilter();

@@ -211,6 +211,11 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             canChangeSelection = false;
 
             JsonDbFilesOC_B.Clear();
+            // With no A, e.g. after snapshot A was deleted, B's list stays empty.
+            if (JsonDbFiles_A_SelectedItem == null)
+            {
+                return;
+            }
 
             // Snapshot file names are expected as "<MachineName>-yyyy.MM.dd-HHmm.json". ParseExact
             // throws a FormatException for any name that does not match this pattern exactly.
