@@ -39,9 +39,9 @@ namespace ProgramsAndUpdatesDesktop.Functions
             installedApplicationCompareList.Clear();
 
             // Removed Compare List
-            var ints = compareList.Except(compareWith, new Helpers.ApplicationComparer());
+            var removedApplications = compareList.Except(compareWith, new Helpers.ApplicationComparer());
 
-            foreach (var item in ints)
+            foreach (var item in removedApplications)
             {
                 // A null name becomes empty, the configured pattern is removed, and a leftover
                 // double space is collapsed, e.g. "App  X" gives "App X".
@@ -60,9 +60,9 @@ namespace ProgramsAndUpdatesDesktop.Functions
             }
 
             // Installed Compare List
-            var ints2 = compareWith.Except(compareList, new Helpers.ApplicationComparer());
+            var installedApplications = compareWith.Except(compareList, new Helpers.ApplicationComparer());
 
-            foreach (var item in ints2)
+            foreach (var item in installedApplications)
             {
                 // Same name cleanup as for removed entries, so names on both sides can be compared
                 // for equality.

@@ -57,11 +57,11 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
 			}
 		}
 
-		public DeleteHistoryViewModel(IJsonDbFileDS jsonDbFilesDS)
+		public DeleteHistoryViewModel(IJsonDbFileDS jsonDbFileDS)
 		{
 			DisplayName = "Delete History";
 
-			_jsonDbFileDS = jsonDbFilesDS;
+			_jsonDbFileDS = jsonDbFileDS;
 		}
 
 		public void DeleteHistoryButtonAction()

@@ -452,8 +452,8 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             windowsUpdates.Clear();
             // The current system state is compared against the last entry of JsonDbFilesOC, so the
             // result depends on the order GetJsonDbFiles returns.
-            JsonDbFile jsonDbFileTMP = _jsonDbFileDS.DeserializeJsonDbFile(JsonDbFilesOC.LastOrDefault().Item.ToString());
-            _compareApplicationHistory.InitialSelection(jsonDbFileTMP.Application, jsonDbFile.Application);
+            JsonDbFile lastJsonDbFile = _jsonDbFileDS.DeserializeJsonDbFile(JsonDbFilesOC.LastOrDefault().Item.ToString());
+            _compareApplicationHistory.InitialSelection(lastJsonDbFile.Application, jsonDbFile.Application);
             foreach (var application in _compareApplicationHistory.Installed_Updated())
             {
                 applications.Add(application);
@@ -462,11 +462,11 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             {
                 applications.Add(application);
             }
-            foreach (var windowsUpdate in _compareWindowsUpdateHistory.Installed(jsonDbFileTMP.WindowsUpdate, jsonDbFile.WindowsUpdate))
+            foreach (var windowsUpdate in _compareWindowsUpdateHistory.Installed(lastJsonDbFile.WindowsUpdate, jsonDbFile.WindowsUpdate))
             {
                 windowsUpdates.Add(windowsUpdate);
             }
-            foreach (var windowsUpdate in _compareWindowsUpdateHistory.Removed(jsonDbFileTMP.WindowsUpdate, jsonDbFile.WindowsUpdate))
+            foreach (var windowsUpdate in _compareWindowsUpdateHistory.Removed(lastJsonDbFile.WindowsUpdate, jsonDbFile.WindowsUpdate))
             {
                 windowsUpdates.Add(windowsUpdate);
             }

@@ -35,7 +35,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
         private SelectedHistoryItems jsonDbFiles_A_SelectedItem;
         private SelectedHistoryItems jsonDbFiles_B_SelectedItem;
 
-        #region Piwo 
+        #region Properties
         /// <summary>
         /// Both this property and the public field behind it point to the collection the grid is
         /// bound to. ApplyFilter clears and refills it in place rather than replacing it.
@@ -138,7 +138,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
                 NotifyOfPropertyChange(() => JsonDbFiles_B_SelectedItem);
             }
         }
-        #endregion Piwo
+        #endregion Properties
 
         // Global Variable
         private string historyFolderPath = Environment.ExpandEnvironmentVariables(System.Configuration.ConfigurationManager.AppSettings["HistoryFolderPath"]);
@@ -169,7 +169,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             return Task.CompletedTask;
         }
 
-        #region Methodes
+        #region Methods
         /// <summary>
         /// Copies the current results into the collection of whichever grid is active and makes
         /// only that grid visible.
@@ -201,7 +201,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             }
         }
 
-        #endregion Methodes
+        #endregion Methods
 
         #region Actions
         public void JsonDbFiles_A_ComBoxSelectionChangedAction()
