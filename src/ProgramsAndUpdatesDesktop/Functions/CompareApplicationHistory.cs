@@ -102,8 +102,7 @@ namespace ProgramsAndUpdatesDesktop.Functions
                 {
                     // Version needs at least two parts, so "5" becomes "5.0". Only the first number is
                     // taken, so "2019 Edition" gives "2019.0"; with no number it compares as 0.0.0.
-                    var a = Regex.Match(installedApp.Version, @"\d+").Value; a += ".0";
-                    if (!Version.TryParse(a, out installedAppVersion)) installedAppVersion = new Version("0.0.0");
+                    if (!Version.TryParse(Regex.Match(installedApp.Version, @"\d+").Value + ".0", out installedAppVersion)) installedAppVersion = new Version("0.0.0");
                 }
                 else
                 {
@@ -137,8 +136,7 @@ namespace ProgramsAndUpdatesDesktop.Functions
                     }
                     else if (!removedApp.Version.Contains("."))
                     {
-                        var a = Regex.Match(removedApp.Version, @"\d+").Value; a += ".0";
-                        if (!Version.TryParse(a, out removedAppVersion)) removedAppVersion = new Version("0.0.0");
+                        if (!Version.TryParse(Regex.Match(removedApp.Version, @"\d+").Value + ".0", out removedAppVersion)) removedAppVersion = new Version("0.0.0");
                     }
                     else
                     {
@@ -201,8 +199,7 @@ namespace ProgramsAndUpdatesDesktop.Functions
                 }
                 else if (!removedApp.Version.Contains("."))
                 {
-                    var a = Regex.Match(removedApp.Version, @"\d+").Value; a += ".0";
-                    if (!Version.TryParse(a, out removedAppVersion)) removedAppVersion = new Version("0.0.0");
+                    if (!Version.TryParse(Regex.Match(removedApp.Version, @"\d+").Value + ".0", out removedAppVersion)) removedAppVersion = new Version("0.0.0");
                 }
                 else
                 {
@@ -233,8 +230,7 @@ namespace ProgramsAndUpdatesDesktop.Functions
                     }
                     else if (!installedApp.Version.Contains("."))
                     {
-                        var a = Regex.Match(installedApp.Version, @"\d+").Value; a += ".0";
-                        if (!Version.TryParse(a, out installedAppVersion)) installedAppVersion = new Version("0.0.0");
+                        if (!Version.TryParse(Regex.Match(installedApp.Version, @"\d+").Value + ".0", out installedAppVersion)) installedAppVersion = new Version("0.0.0");
                     }
                     else
                     {

@@ -50,9 +50,8 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
 			}
 			set
 			{
-				// Counts the ticked items and stores the assigned value for the getter.
+				// Stores the assigned value for the getter.
 				deleteHistorySelectedItems = value;
-				var test = DeleteHistoryListBox.Where(s => s.IsSelected).Count();
 				NotifyOfPropertyChange((() => DeleteHistorySelectedItems));
 			}
 		}

@@ -304,8 +304,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             if (saveFileDialog.FileName != "")
             {
                 // FilterIndex is 1-based, so 1 is the first filter entry, CSV, and 2 is XML.
-                var v = saveFileDialog.FilterIndex;
-                if (v == 1)
+                if (saveFileDialog.FilterIndex == 1)
                 {
                     // Rows are semicolon-separated with no header line. Columns follow the order
                     // GetProperties returns, and each value is written through string.Join's
@@ -320,8 +319,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
                         foreach (var row in ApplicationOC)
                         {
                             var csvRow = propertyInfos.Select(p => p.GetValue(row, null));
-                            var ss = string.Join(delimiter, csvRow);
-                            sb.AppendLine(ss);
+                            sb.AppendLine(string.Join(delimiter, csvRow));
                         }
                     }
                     if (WindowsUpdateFilter)
@@ -330,13 +328,12 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
                         foreach (var row in WindowsUpdateOC)
                         {
                             var csvRow = propertyInfos.Select(p => p.GetValue(row, null));
-                            var ss = string.Join(delimiter, csvRow);
-                            sb.AppendLine(ss);
+                            sb.AppendLine(string.Join(delimiter, csvRow));
                         }
                     }
                     File.WriteAllText(saveFileDialog.FileName, sb.ToString());
                 }
-                else if (v == 2)
+                else if (saveFileDialog.FilterIndex == 2)
                 {
                     SaveAsXmlFile(saveFileDialog.FileName);
                 }
@@ -448,11 +445,9 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
             }
             List<ApplicationCompare> applications = new List<ApplicationCompare>();
             List<WindowsUpdateCompare> windowsUpdates = new List<WindowsUpdateCompare>();
-            applications.Clear();
-            windowsUpdates.Clear();
             // The current system state is compared against the last entry of JsonDbFilesOC, so the
             // result depends on the order GetJsonDbFiles returns.
-            JsonDbFile lastJsonDbFile = _jsonDbFileDS.DeserializeJsonDbFile(JsonDbFilesOC.LastOrDefault().Item.ToString());
+            JsonDbFile lastJsonDbFile = _jsonDbFileDS.DeserializeJsonDbFile(JsonDbFilesOC.LastOrDefault().Item);
             _compareApplicationHistory.InitialSelection(lastJsonDbFile.Application, jsonDbFile.Application);
             foreach (var application in _compareApplicationHistory.Installed_Updated())
             {

@@ -225,7 +225,7 @@ namespace ProgramsAndUpdatesDesktop.ViewModels
 
             foreach (string file in historyFiles)
             {
-                string itemName = Path.GetFileName(file).ToString();
+                string itemName = Path.GetFileName(file);
                 // Every .json file in the folder goes through the same parse, so a single file
                 // with another name makes this method throw.
                 DateTime timeB = DateTime.ParseExact(itemName.Replace(".json", "").Replace($"{Environment.MachineName}-", ""), "yyyy.MM.dd-HHmm", CultureInfo.InvariantCulture);
