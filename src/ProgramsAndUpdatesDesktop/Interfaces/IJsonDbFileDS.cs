@@ -11,7 +11,7 @@ namespace ProgramsAndUpdatesDesktop.Interfaces
     public interface IJsonDbFileDS
     {
         void SerializeJsonDbFile(JsonDbFile jsonDbFile);
-        JsonDbFile DeserializeJsonDbFile(string listBoxSelectedItem);
+        JsonDbFile DeserializeJsonDbFile(string fileName);
         IEnumerable<SelectedHistoryItems> GetJsonDbFiles();
         void DeleteJsonDbFiles(string fileName);
         List<Application> GetApplicationsData();

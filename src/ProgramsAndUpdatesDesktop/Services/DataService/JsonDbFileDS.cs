@@ -34,9 +34,9 @@ namespace ProgramsAndUpdatesDesktop.Services.DataService
             File.WriteAllText(Path.Combine(historyFolderPath, fileName), JsonConvert.SerializeObject(jsonDbFile, Formatting.Indented));
         }
 
-        public JsonDbFile DeserializeJsonDbFile(string listBoxSelectedItem)
+        public JsonDbFile DeserializeJsonDbFile(string fileName)
         {
-            return JsonConvert.DeserializeObject<JsonDbFile>(File.ReadAllText(Path.Combine(historyFolderPath, listBoxSelectedItem)));
+            return JsonConvert.DeserializeObject<JsonDbFile>(File.ReadAllText(Path.Combine(historyFolderPath, fileName)));
         }
 
         /// <summary>
